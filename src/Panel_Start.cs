@@ -13,7 +13,7 @@ public class Panel_Start : MonoBehaviour
 
     public Transform tip;
     static UnityEngine.Events.UnityAction u;
-    private void OnEnable()
+    private void Awake()
     {
         // The game panel is activated before Init, which starts the countdown tweens on its
         // children.
