@@ -253,6 +253,7 @@ public class GameControll : MonoBehaviour
                     mouse.state = State.MIDDLE;
                     mouse.canMove = true;
                     mouse.gameObject.GetComponent<Button>().interactable = true;
+                    mouse.GetComponent<BoxCollider>().enabled = false;
                 });
             }
         }
