@@ -112,16 +112,16 @@ public class GameControll : MonoBehaviour
         imgTimeCount.rectTransform.DOScale(Vector3.zero, 1).OnComplete(() =>
         {
             audioSource.PlayOneShot(acd_time, 1);
-            imgTimeCount.DORewind();
+            imgTimeCount.rectTransform.DORewind();
             imgTimeCount.sprite = timeNumberList[1];
             imgTimeCount.rectTransform.DOScale(Vector3.zero, 1).OnComplete(() =>
                  {
                      audioSource.PlayOneShot(acd_time, 1);
-                     imgTimeCount.DORewind();
+                     imgTimeCount.rectTransform.DORewind();
                      imgTimeCount.sprite = timeNumberList[0];
                      imgTimeCount.rectTransform.DOScale(Vector3.zero, 1).OnComplete(() =>
                      {
-                         imgTimeCount.DORewind();
+                         imgTimeCount.rectTransform.DORewind();
                          imgTimeCount.gameObject.SetActive(false);
                          // Update starts spawning and the timer only after this, about 3 s after
                          // the countdown begins.

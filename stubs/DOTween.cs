@@ -11,7 +11,7 @@ namespace DG.Tweening
 
     public class Tweener
     {
-        internal GameObject target;
+        internal Component target;
         internal Func<Vector3> getter;
         internal Action<Vector3> setter;
         internal Vector3 endValue;
@@ -66,12 +66,12 @@ namespace DG.Tweening
                 host = new GameObject("[DOTween]");
                 host.AddComponent<DOTweenComponent>();
             }
-            var tween = new Tweener { target = target.gameObject, getter = getter, setter = setter, endValue = endValue, duration = duration, snapping = snapping };
+            var tween = new Tweener { target = target, getter = getter, setter = setter, endValue = endValue, duration = duration, snapping = snapping };
             tweens.Add(tween);
             return tween;
         }
 
-        internal static void Rewind(GameObject target)
+        internal static void Rewind(Component target)
         {
             foreach (var tween in tweens.Where(t => t.target == target && !t.killed).ToList()) tween.Rewind();
         }
@@ -98,8 +98,8 @@ namespace DG.Tweening
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
             DOTweenComponent.Add(target, () => target.localPosition, v => target.localPosition.y = v.y, new Vector3(0, endValue, 0), duration, snapping);
 
-        /// <summary>Puts the object's tweens back to their start values and stops them.</summary>
-        public static void DORewind(this Component target) => DOTweenComponent.Rewind(target.gameObject);
+        /// <summary>Puts the tweens made on this very component back to their start values and stops them.</summary>
+        public static void DORewind(this Component target) => DOTweenComponent.Rewind(target);
     }
 
     /// <summary>DOTween's editor-kit component: an Inspector-set tween of the object's scale to endValue.</summary>

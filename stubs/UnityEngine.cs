@@ -55,6 +55,11 @@ namespace UnityEngine
 
         internal static void StartCoroutine(MonoBehaviour owner, IEnumerator body)
         {
+            if (!owner.gameObject.activeInHierarchy)
+            {
+                Console.WriteLine($"Coroutine couldn't be started: '{owner.gameObject.name}' is inactive");
+                return;
+            }
             var r = new Routine { owner = owner, body = body };
             routines.Add(r);
             Resume(r);
