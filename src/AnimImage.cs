@@ -27,7 +27,7 @@ public class AnimImage : MonoBehaviour {
     //是否循环
     public bool isLoop;
     void Start() {
-        isPlay = true;
+        Play();
         // Length is cached here, so sprites assigned after Start are not counted by Sort or
         // Update.
         length = sprites.Length;
@@ -102,6 +102,9 @@ public class AnimImage : MonoBehaviour {
     {
         // Play always restarts from frame 0; use Pause and set isPlay to resume mid-animation.
         Stop();
+        // Frame -1 with a full interval already counted, so the next Update shows the first sprite.
+        frame = -1;
+        time = 1.0f / fps;
         isPlay = true;
     }
     //暂停

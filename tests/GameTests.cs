@@ -208,11 +208,11 @@ public class GameTests
         anim.fps = 10;
         anim.sort = true;
         string Frames(int count) => string.Join(",", Enumerable.Range(0, count).Select(_ => { Engine.Step(Scene.FrameLength); return go.GetComponent<Image>().sprite?.name; }).Where(n => n != null).Distinct());
-        Assert.Equal("f2,f3", Frames(40));
+        Assert.Equal("f1,f2,f3", Frames(40));
         Assert.False(anim.isPlay);
         anim.isLoop = true;
         anim.Play();
-        Assert.Equal("f3,f2,f1", Frames(40));
+        Assert.Equal("f1,f2,f3", Frames(40));
         Assert.True(anim.isPlay);
     }
 
