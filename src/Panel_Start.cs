@@ -41,6 +41,11 @@ public class Panel_Start : MonoBehaviour
             }
         });
     }
+    private void OnEnable()
+    {
+        // A help tip cut short when btn_start hid this panel is put away once the panel shows again.
+        if (!isOver) StartCoroutine(DelayShow());
+    }
     /// <summary>
     /// Separate from GameControll.isOver; here it means the help tip is idle.
     /// </summary>
