@@ -93,6 +93,7 @@ public class GameControll : MonoBehaviour
         // Overrides the field initializer of 35; a new game always targets 100.
         targetScore = 100;
         totalTime = 30f;
+        mouveCount = 15;
         totalScore = 0;
         txtTargetScore.text = targetScore.ToString();
         timeAll.text = totalTime.ToString() + "s";
@@ -459,8 +460,8 @@ public class GameControll : MonoBehaviour
         m1.GetComponent<RectTransform>().DOLocalMove(m2Po, time, true).SetEase(Ease.Linear).OnComplete(() =>
         {
             isMouveOver = true;
-            // This swap budget is shared across levels. It falls by one per finished swap, and
-            // only InitNextLevelGame adds to it.
+            // This swap budget is shared across the levels of a game. It falls by one per finished
+            // swap, InitNextLevelGame adds to it and Init sets it back to 15.
             mouveCount--;
             Debug.Log("movercoun:" + mouveCount);
             // Chains the next swap only while budget remains and the level runs. Swaps start 0.6 +
