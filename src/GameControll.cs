@@ -225,7 +225,8 @@ public class GameControll : MonoBehaviour
             if (mouse.canMove)
             {
                 // canMove blocks a second tween on the same mole until this one ends. The collider
-                // is enabled only once the mole is fully up, so only an UP mole can be hit.
+                // is enabled only once the mole is fully up and the level still runs, so only an UP
+                // mole can be hit.
                 mouse.canMove = false;
 
 
@@ -235,7 +236,7 @@ public class GameControll : MonoBehaviour
                     mouse.state = State.UP;
                     // 改变点击状态
                     mouse.canMove = true;
-                    mouse.GetComponent<BoxCollider>().enabled = true;
+                    mouse.GetComponent<BoxCollider>().enabled = isStart;
                 });
             }
         }

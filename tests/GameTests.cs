@@ -132,9 +132,11 @@ public class GameTests
     public void EndOfLevel_Failure_TakesAScreenshotAndSlidesInTheTipPanel()
     {
         var output = Run("click btn_start", "wait 3.1");
-        while (Game.isStart) output += Run("wait 0.02");
-        Assert.All(Enumerable.Range(0, 9), i => Assert.False(Mole(i).GetComponent<BoxCollider>().enabled));
+        // A hit just before the end raises moles that are fully up only after it.
+        bool hit = false;
+        while (Game.isStart) output += Run(!hit && (hit = Game.progess.value > 0.995f) ? "tap " + UpMole() : "wait 0.02");
         output += Run("wait 0.7");
+        Assert.All(Enumerable.Range(0, 9), i => Assert.False(Mole(i).GetComponent<BoxCollider>().enabled));
         Assert.Contains("[sound] takephoto", output);
         Assert.True(File.Exists(ScreenshotManager.PhotoPath));
         Assert.Equal(Vector3.one, Game.doAnim.transform.localScale);
