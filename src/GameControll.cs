@@ -68,8 +68,8 @@ public class GameControll : MonoBehaviour
 
     /*---运动相关--------*/
     private int width = 110;
-    private bool isMouveOver = true;
-    private int mouveCount = 15;
+    private bool isMoveOver = true;
+    private int moveCount = 15;
     Vector2 pos;
     /*-------------------*/
     /// <summary>
@@ -83,7 +83,7 @@ public class GameControll : MonoBehaviour
             item.GetComponent<Mouse>().ResetMouse();
         }
         curUseTime = 0;
-        ShowTImeTip();
+        ShowTimeTip();
         // 2 重置参数的值, level
         level = 1;
 
@@ -93,7 +93,7 @@ public class GameControll : MonoBehaviour
         // Overrides the field initializer of 35; a new game always targets 100.
         targetScore = 100;
         totalTime = 30f;
-        mouveCount = 15;
+        moveCount = 15;
         totalScore = 0;
         txtTargetScore.text = targetScore.ToString();
         timeAll.text = totalTime.ToString() + "s";
@@ -103,7 +103,7 @@ public class GameControll : MonoBehaviour
     /// <summary>
     /// 显示时间提示
     /// </summary>
-    void ShowTImeTip()
+    void ShowTimeTip()
     {
         audioSource.PlayOneShot(acd_time, 1);
         imgTimeCount.gameObject.SetActive(true);
@@ -148,7 +148,7 @@ public class GameControll : MonoBehaviour
         // later level.
         if (level >= 5)
         {
-            mouveCount += 10;
+            moveCount += 10;
         }
         txtShowScore.text = "0";
         curUseTime = 0;
@@ -171,7 +171,7 @@ public class GameControll : MonoBehaviour
         txtTargetScore.text = targetScore.ToString();
 
         txtLevel.text = level.ToString();
-        ShowTImeTip();
+        ShowTimeTip();
     }
 
     private void OnEnable()
@@ -241,7 +241,7 @@ public class GameControll : MonoBehaviour
             }
         }
     }
-    private void DownDown(Mouse mouse)
+    private void MoveDown(Mouse mouse)
     {
         if (mouse.state == State.UP)
         {
@@ -297,7 +297,7 @@ public class GameControll : MonoBehaviour
         mouse.InitMouse();
         MoveUp(mouse);
         yield return new WaitForSeconds(showTime);
-        DownDown(mouse);
+        MoveDown(mouse);
     }
 
     #endregion
@@ -359,7 +359,7 @@ public class GameControll : MonoBehaviour
                     // 把所有得Mouse不显示,从新显示4个
                     ShowMouseTween();
 
-                    // Disabled immediately so a second tap before DownDown finishes cannot score
+                    // Disabled immediately so a second tap before MoveDown finishes cannot score
                     // the same mole again.
                     hit.collider.enabled = false;
                     GameObject go = hit.collider.gameObject;
@@ -371,7 +371,7 @@ public class GameControll : MonoBehaviour
                     }
                     txtShowScore.text = totalScore.ToString();
                     // 一点击到就变回去
-                    DownDown(go.GetComponent<Mouse>());
+                    MoveDown(go.GetComponent<Mouse>());
                     // 打击音效
                     audioSource.PlayOneShot(clip, .5f);
                     // 2 显示分数
@@ -446,11 +446,11 @@ public class GameControll : MonoBehaviour
         {
             num1 = Random.Range(0, 9);
         }
-        ChangePostion(mouseParentList[num], mouseParentList[num1], .6f);
+        ChangePosition(mouseParentList[num], mouseParentList[num1], .6f);
     }
-    private void ChangePostion(RectTransform m1, RectTransform m2, float time)
+    private void ChangePosition(RectTransform m1, RectTransform m2, float time)
     {
-        isMouveOver = false;
+        isMoveOver = false;
         Vector2 m1Po = m1.GetComponent<RectTransform>().localPosition;
         Vector2 m2Po = m2.GetComponent<RectTransform>().localPosition;
         print(m1.GetComponent<RectTransform>().localPosition);
@@ -460,14 +460,14 @@ public class GameControll : MonoBehaviour
         // Both move linearly over the same time. Only m1 snaps to whole pixels.
         m1.GetComponent<RectTransform>().DOLocalMove(m2Po, time, true).SetEase(Ease.Linear).OnComplete(() =>
         {
-            isMouveOver = true;
+            isMoveOver = true;
             // This swap budget is shared across the levels of a game. It falls by one per finished
             // swap, InitNextLevelGame adds to it and Init sets it back to 15.
-            mouveCount--;
-            Debug.Log("movercoun:" + mouveCount);
+            moveCount--;
+            Debug.Log("movercoun:" + moveCount);
             // Chains the next swap only while budget remains and the level runs. Swaps start 0.6 +
             // 1.5 = 2.1 s apart.
-            if (mouveCount > 0 && isStart)
+            if (moveCount > 0 && isStart)
             {
                 StartCoroutine(DelayPlay());
             }
