@@ -451,14 +451,14 @@ public class GameControll : MonoBehaviour
     private void ChangePosition(RectTransform m1, RectTransform m2, float time)
     {
         isMoveOver = false;
-        Vector2 m1Po = m1.GetComponent<RectTransform>().localPosition;
-        Vector2 m2Po = m2.GetComponent<RectTransform>().localPosition;
-        print(m1.GetComponent<RectTransform>().localPosition);
-        print(m1.GetComponent<RectTransform>().position);
+        Vector2 m1Po = m1.localPosition;
+        Vector2 m2Po = m2.localPosition;
+        print(m1.localPosition);
+        print(m1.position);
         print(m1Po + "====" + m2Po);
-        m2.GetComponent<RectTransform>().DOLocalMove(m1Po, time).SetEase(Ease.Linear);
+        m2.DOLocalMove(m1Po, time).SetEase(Ease.Linear);
         // Both move linearly over the same time. Only m1 snaps to whole pixels.
-        m1.GetComponent<RectTransform>().DOLocalMove(m2Po, time, true).SetEase(Ease.Linear).OnComplete(() =>
+        m1.DOLocalMove(m2Po, time, true).SetEase(Ease.Linear).OnComplete(() =>
         {
             isMoveOver = true;
             // This swap budget is shared across the levels of a game. It falls by one per finished
