@@ -1,4 +1,4 @@
-// The jobs of shared/JOBS.md, run through the example's scene and typed commands, then the rules they rest on.
+// What the game does, run through the example's scene and typed commands, then the rules it rests on.
 // One class, so the tests run one at a time: the engine's state is one for the process.
 using System;
 using System.IO;
